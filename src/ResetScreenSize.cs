@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ResetScreenSize : MonoBehaviour
+{
+    public int screenWidth;
+    public int screenHeight;
+}
