@@ -53,6 +53,8 @@ public class AdfurikunManager : SingletonMonoBehaviour< AdfurikunManager>
 
 	private void Start()
 	{
+		// バナー初期化
+		InitBanner();
 		// 動画初期化
 		SetupMovieInterstitial();
 	}

@@ -190,6 +190,9 @@ public class GameCommonManager : SingletonMonoBehaviour<GameCommonManager>
 
     public static void CreateGameCommon()
     {
-
+        if (instance == null)
+        {
+            new UnityEngine.GameObject("GameCommon").AddComponent<GameCommonManager>();
+        }
     }
 }

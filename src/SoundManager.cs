@@ -156,11 +156,21 @@ public class SoundManager : External.SingletonMonoBehaviour<SoundManager>
 
     public void StopSe(int soundId)
     {
-
+        foreach (var se in m_seSrc)
+        {
+            if (se.clip == m_seClip[soundId])
+            {
+                se.Stop();
+            }
+        }
     }
 
     public void StopSeAll()
     {
+        foreach (var se in m_seSrc)
+        {
+            se.Stop();
+        }
     }
 
     /// <summary>

@@ -31,6 +31,7 @@ namespace NorveZa {
     /// 開始
     /// </summary>
     private void Start() {
+      Load();
     }
 
     // =========

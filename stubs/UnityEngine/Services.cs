@@ -46,7 +46,7 @@ namespace UnityEngine {
         Modifiers = {
           info => {
             if (info.Kind != JsonTypeInfoKind.Object) return;
-            foreach (var p in info.Properties.Where(p => !(p.AttributeProvider is FieldInfo f) || f.IsNotSerialized).ToList()) info.Properties.Remove(p);
+            foreach (var p in info.Properties.Where(p => !(p.AttributeProvider is FieldInfo f) || f.IsDefined(typeof(NonSerializedAttribute))).ToList()) info.Properties.Remove(p);
           },
         },
       },
