@@ -62,12 +62,10 @@ namespace ConsolePlayer {
           Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
           break;
         case "click":
-          (Find(words[1]).GetComponent<Button>() ?? throw new ArgumentException(words[1] + " is no button")).onClick.Invoke();
-          Engine.Step(FrameTime);
+          Input(() => (Find(words[1]).GetComponent<Button>() ?? throw new ArgumentException(words[1] + " is no button")).onClick.Invoke());
           break;
         case "tap":
-          foreach (var handler in Handlers<IPointerClickHandler>(words[1])) handler.OnPointerClick(new PointerEventData());
-          Engine.Step(FrameTime);
+          Input(() => Handlers<IPointerClickHandler>(words[1]).ForEach(h => h.OnPointerClick(new PointerEventData())));
           break;
         case "flick":
           Flick(words[1], words[2]);
@@ -88,6 +86,19 @@ namespace ConsolePlayer {
       return true;
     }
 
+    /// <summary>Runs one frame that delivers the input after the Starts, as the event system does.</summary>
+    static void Input(Action input) {
+      Exception error = null;
+      Engine.Step(FrameTime, () => {
+        try {
+          input();
+        } catch (Exception e) {
+          error = e;
+        }
+      });
+      if (error != null) throw error;
+    }
+
     static void Wait(float seconds) {
       var clock = Stopwatch.StartNew();
       int frames = (int)Math.Round(seconds / FrameTime);
@@ -106,19 +117,21 @@ namespace ConsolePlayer {
     static List<T> Handlers<T>(string name) => Engine.Components(Find(name)).OfType<T>().ToList();
 
     static void Flick(string name, string direction) {
-      var data = new PointerEventData { pressPosition = Vector2.zero, position = Vector2.zero };
-      foreach (var handler in Handlers<IBeginDragHandler>(name)) handler.OnBeginDrag(data);
-      data.position = direction switch {
-        "right" => new Vector2(100, 0),
-        "left" => new Vector2(-100, 0),
-        "up" => new Vector2(0, 100),
-        "down" => new Vector2(0, -100),
-        _ => throw new ArgumentException("no direction " + direction),
+      var data = new PointerEventData {
+        pressPosition = Vector2.zero,
+        position = direction switch {
+          "right" => new Vector2(100, 0),
+          "left" => new Vector2(-100, 0),
+          "up" => new Vector2(0, 100),
+          "down" => new Vector2(0, -100),
+          _ => throw new ArgumentException("no direction " + direction),
+        },
       };
-      foreach (var handler in Handlers<IDragHandler>(name)) handler.OnDrag(data);
-      Engine.Step(FrameTime);
-      foreach (var handler in Handlers<IEndDragHandler>(name)) handler.OnEndDrag(data);
-      Engine.Step(FrameTime);
+      Input(() => {
+        Handlers<IBeginDragHandler>(name).ForEach(h => h.OnBeginDrag(data));
+        Handlers<IDragHandler>(name).ForEach(h => h.OnDrag(data));
+      });
+      Input(() => Handlers<IEndDragHandler>(name).ForEach(h => h.OnEndDrag(data)));
     }
 
     static void Show() {
