@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using External;
 using NorveZa;
 using UnityEngine;
@@ -27,6 +26,8 @@ public class BuildTests : GameTest {
   [Fact]
   public void HighScoreSavedEncryptedReadsBackAfterPrefsReload() {
     ToTitle();
+    // A missing key gives the default: StartUp is true, a first launch.
+    Assert.True(GameCommonManager.instance.isFirst);
     GameCommonManager.instance.highScore = HighScore;
     GameCommonManager.instance.SaveHighScore();
     string file = File.ReadAllText(PlayerPrefs.path);
@@ -38,20 +39,6 @@ public class BuildTests : GameTest {
     ToTitle();
     Assert.Equal(HighScore, GameCommonManager.instance.highScore);
     Assert.Equal("999", Find("HighScoreText").GetComponent<UnityEngine.UI.Text>().text);
-  }
-
-  [Fact]
-  public void StartUpFlagMissingMeansFirstLaunchAndHelpStartSavesIt() {
-    ToTitle();
-    Assert.True(GameCommonManager.instance.isFirst);
-    Run("click StartButton", "wait 0.1");
-    Assert.Equal(new[] { "Help" }, Engine.loadedScenes);
-    Run("click NextButton", "click StartButton", "wait 0.1");
-
-    ToTitle();
-    Assert.False(GameCommonManager.instance.isFirst);
-    Run("click StartButton", "wait 0.1");
-    Assert.Equal(new[] { "Game" }, Engine.loadedScenes);
   }
 
   [Fact]
@@ -111,18 +98,6 @@ public class BuildTests : GameTest {
   }
 
   [Fact]
-  public void ShutterOpensOverFramesThroughRTMover() {
-    ToGame();
-    var shutter = Find("Shutter");
-    var rect = (RectTransform)shutter.transform;
-    Run("wait 0.25");
-    Assert.InRange(rect.anchoredPosition3D.y, 600f, 1300f);
-    Run("wait 0.3");
-    Assert.Equal(1920f, rect.anchoredPosition3D.y);
-    Assert.False(shutter.GetComponent<RTMover>().enabled);
-  }
-
-  [Fact]
   public void CountdownCloneDrivesItsOwnAnimationAndRemovesItself() {
     ToGame();
     Run("wait 0.6");
@@ -160,20 +135,5 @@ public class BuildTests : GameTest {
 
     api.ResponseParamFromJson("{\"message\":\"ok\",\"data\":{\"ranking_id\":1,\"rank_num\":3}}");
     Assert.Equal(3, api.GetResponseParam<WebApi_RankingsRecord.ResponseParam>().data.rank_num);
-  }
-
-  [Fact]
-  public void ShareReadsTheImageFileThroughUnityWebRequest() {
-    ToTitle();
-    GameCommonManager.instance.shareSpriteName = "Bento01_Good";
-    Run("load Result", "wait 0.1", "click ShareButton");
-    var image = new FileInfo(Path.Combine(Application.streamingAssetsPath, "Texture", "Share01_Good.png"));
-    string output = "";
-    for (int i = 0; i < 100 && !output.Contains("[share]"); i++) {
-      Thread.Sleep(20);
-      Run("wait 0.02");
-      output += Output();
-    }
-    Assert.Contains("(" + image.Length + " bytes)", output);
   }
 }

@@ -53,10 +53,15 @@ public class ScreenTests : GameTest {
 
     Run("click ContinueButton");
     Assert.Equal(MovieErrorText, Find("SystemWindow").GetComponent<Text>().text);
-    Run("click ResultButton", "wait 0.1");
+    Output();
+    // The other buttons do nothing while the window is open.
+    Run("click ContinueButton", "click ResultButton", "wait 0.1");
+    Assert.DoesNotContain("[audio]", Output());
     Assert.True(Active("BaseMovie"));
-    Assert.False(Active("BaseResult"));
-    Run("click OkButton");
+    Run("click CancelButton");
+    Assert.Contains("[audio] ButtonCancel", Output());
+    Assert.False(Active("SystemWindow"));
+    Run("click ContinueButton", "click OkButton");
     Assert.False(Active("SystemWindow"));
 
     Run("click ResultButton");
@@ -202,29 +207,13 @@ public class ScreenTests : GameTest {
   }
 
   [Fact]
-  public void VideoError_WindowBlocksTheButtonsUntilClosed() {
+  public void VideoError_NotPreparedAnswersAtOnceAndAPlayedVideoCloses() {
     Start();
     Run("wait 1.2", "call AdfurikunManager.PlayMovieInterstitial");
     Assert.Contains("[callback] Close", Output());
     AdfurikunMovieInterstitialUtility.unpreparedForTest = true;
     Run("call AdfurikunManager.PlayMovieInterstitial");
     Assert.Contains("[callback] NotPrepared", Output());
-
-    Random.InitState(OfferSeed);
-    Run("call GameCommonManager.ContinueLottery 1", "load Result", "wait 0.1");
-    Assert.True(Active("BaseMovie"));
-    Assert.False(Active("SystemWindow"));
-    Run("click ContinueButton");
-    Assert.Equal(MovieErrorText, Find("SystemWindow").GetComponent<Text>().text);
-    Output();
-
-    Run("click ContinueButton", "click ResultButton", "wait 0.1");
-    Assert.DoesNotContain("[audio]", Output());
-    Assert.True(Active("SystemWindow"));
-    Assert.True(Active("BaseMovie"));
-    Run("click CancelButton");
-    Assert.Contains("[audio] ButtonCancel", Output());
-    Assert.False(Active("SystemWindow"));
   }
 
   // --- Helpers

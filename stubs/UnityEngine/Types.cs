@@ -19,7 +19,6 @@ namespace UnityEngine {
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
-    public override string ToString() => $"({x:0.00}, {y:0.00})";
   }
 
   public struct Vector3 {
@@ -46,7 +45,6 @@ namespace UnityEngine {
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
     public override bool Equals(object o) => o is Vector3 v && this == v;
     public override int GetHashCode() => HashCode.Combine(x, y, z);
-    public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
   }
 
   public struct Rect {
@@ -78,7 +76,6 @@ namespace UnityEngine {
 
     public static Color white => new Color(1f, 1f, 1f);
 
-    public override string ToString() => $"RGBA({r:0.000}, {g:0.000}, {b:0.000}, {a:0.000})";
   }
 
   public static class Mathf {
