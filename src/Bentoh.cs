@@ -226,12 +226,12 @@ public class Bentoh : BentohHandler
                 // 指定位置で経過時間を加算しながら待機
                 if (m_isStateEdge)
                 {
-                    // Just after a level up the wait uses the parameters at index 1; on the next
-                    // box it is halfway between the previous and current level's values, and only
-                    // then the current level's.
+                    // Just after a level up the wait uses the previous level's parameters; on the
+                    // next box it is halfway between the previous and current level's values, and
+                    // only then the current level's.
                     if (GameLevelManager.instance.isFirstSinceLevelup)
                     {
-                        var levelParam = GameLevelManager.instance.GetParam(1);
+                        var levelParam = GameLevelManager.instance.GetPrevParam();
                         m_standbyTime = levelParam.standbyTime;
                     }
                     else if (GameLevelManager.instance.isSecondSinceLevelup)

@@ -239,8 +239,7 @@ public class NorveZaManager : SingletonMonoBehaviour< NorveZaManager>
 	/// <param name="error"></param>
 	private void OnErrorRankingsRecord( string error)
 	{
-		// The error text is dropped, so callers get an empty message on a record failure.
-		CallResultNorveZaApi( false, "");
+		CallResultNorveZaApi( false, error);
 	}
 		
 	/// <summary>

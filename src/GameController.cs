@@ -382,7 +382,7 @@ public class GameController : MonoBehaviour
             bentoh.Stop();
             GameCommonManager.instance.shareSpriteName = bentoh.GetSpriteName();
 
-            m_uiShutter.Close(0.5f, true);
+            m_uiShutter.Close(0.5f, false);
 
             SoundManager.instance.StopBgm();
         }

@@ -190,9 +190,8 @@ public class SoundManager : External.SingletonMonoBehaviour<SoundManager>
         while (timer > 0.0f)
         {
             timer -= Time.deltaTime;
-            // Volume rises only over the last second of the timer; a 0.5 s fade starts at 0.5, and
-            // a 2 s fade stays at 0 for its first second.
-            m_bgmSrc.volume = FadeRateMax - Mathf.Clamp01(timer);
+            // Volume rises evenly from FadeRateMin to FadeRateMax over the fade time.
+            m_bgmSrc.volume = FadeRateMax - Mathf.Clamp01(timer / wkFadeTime);
             yield return null;
         }
 
@@ -208,9 +207,8 @@ public class SoundManager : External.SingletonMonoBehaviour<SoundManager>
         while (timer > 0.0f)
         {
             timer -= Time.deltaTime;
-            // Volume tracks the remaining seconds clamped to 0..1, so fades longer than 1 s hold
-            // full volume until their final second.
-            m_bgmSrc.volume = Mathf.Clamp01(timer);
+            // Volume falls evenly from FadeRateMax to FadeRateMin over the fade time.
+            m_bgmSrc.volume = Mathf.Clamp01(timer / wkFadeTime);
             yield return null;
         }
 

@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shutter that slides between closed (y = 0) and open (y = own height) through RTMover. States
-/// ending in Idle mean the move has finished.
+/// Shutter that slides between closed (its placed position) and open (y = own height) through
+/// RTMover. States ending in Idle mean the move has finished.
 /// </summary>
 public class UIShutter : MonoBehaviour
 {
@@ -80,9 +80,8 @@ public class UIShutter : MonoBehaviour
 		// The open target is one full rect height above the start, which moves the shutter fully
 		// out of view.
 		m_openTargetPosition		= new Vector3( anchoredPosition.x, rt.rect.height, anchoredPosition.z);
-		// The closed position keeps the scene's x and z and fixes y at 0, whatever y the object
-		// was placed at.
-		m_closeTargetPosition		= new Vector3( anchoredPosition.x, 0f, anchoredPosition.z);
+		// The closed position is where the object was placed in the scene.
+		m_closeTargetPosition		= anchoredPosition;
 
 		// 初期は閉めておく
 		Close( 0.0f);

@@ -172,7 +172,7 @@ public class GameTests : GameTest {
       float seconds = Until(() => {
         scream |= Active("ScreamEffect(Clone)");
         failed |= Active("FailedEffect(Clone)");
-        closed |= Scene == "Game" && ShutterY() == 0f;
+        closed |= Scene == "Game" && ShutterY() == 0f && Image("Shutter") == "ShutterClosed";
         return Scene == "Result";
       });
       Assert.Equal(kind == GameController.FailedType.Sale, scream);
@@ -257,7 +257,7 @@ public class GameTests : GameTest {
   }
 
   [Fact]
-  public void Standby_FirstBoxAfterALevelUpWaitsLevelOnesTimeTheSecondTheMidpoint() {
+  public void Standby_FirstBoxAfterALevelUpWaitsThePreviousLevelsTimeTheSecondTheMidpoint() {
     Launch();
     Click("StartButton");
     var field = typeof(Bentoh).GetField("m_standbyTime", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -269,7 +269,7 @@ public class GameTests : GameTest {
       Deal();
     }
     Assert.Equal(new[] { 3f, 2.75f, 2.5f }, times[2].Take(3));
-    Assert.Equal(new[] { 3f, 2.25f, 2f }, times[3].Take(3));
+    Assert.Equal(new[] { 2.5f, 2.25f, 2f }, times[3].Take(3));
   }
 
   [Theory]

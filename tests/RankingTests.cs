@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -88,11 +89,26 @@ public class RankingTests : GameTest, IDisposable {
     Assert.DoesNotContain(token, saved);
     Assert.DoesNotContain(password, saved);
 
-    StartPlayer(new Uri(m_url).Port);
+    // At the next start, a listener answers the check with no user id.
+    int port = FreePort();
+    using var answer = new HttpListener();
+    answer.Prefixes.Add("http://127.0.0.1:" + port + "/");
+    answer.Start();
+    answer.GetContextAsync().ContinueWith(context => {
+      context.Result.Response.OutputStream.Write(Encoding.UTF8.GetBytes("{\"message\":\"ok\",\"token\":\"t2\",\"data\":{\"mpw\":\"\"}}"));
+      context.Result.Response.Close();
+    });
+    int id = ParamManager.instance.UserId;
+    StartPlayer(port);
     Assert.Equal("True", Property("NorveZaManager.isRegisteredNorveZa"));
     Assert.Equal(token, ParamManager.instance.AccessToken);
     Assert.Equal(password, ParamManager.instance.Password);
     Assert.Equal("[callback] False, Already registered", Call("NorveZaManager.RequestUsersCreate Alice"));
+    // The stored id and password stay; the token is the new one.
+    Assert.Equal("[callback] True, ", Call("NorveZaManager.RequestUsersCheck"));
+    Assert.Equal(id, ParamManager.instance.UserId);
+    Assert.Equal(password, ParamManager.instance.Password);
+    Assert.Equal("t2", ParamManager.instance.AccessToken);
   }
 
   [Fact]
@@ -159,17 +175,19 @@ public class RankingTests : GameTest, IDisposable {
   }
 
   [Fact]
-  public void RequestsReportServerDownAndTimeout() {
+  public void RecordReportsServerDownAndTimeout() {
+    StartWithServer();
+    Call("NorveZaManager.RequestUsersCreate Alice");
+    m_server.Stop();
+
     // Nothing listens: the network error.
-    StartPlayer(FreePort());
-    string down = Call("NorveZaManager.RequestUsersCheck");
+    string down = Call("NorveZaManager.RequestRankingsRecord 42");
     Assert.Matches(@"^\[callback\] False, (?!Timeout|ResponseCode)\S", down);
 
     // A server that accepts and never answers: the Timeout error after 3 s of game time.
-    m_silent = new TcpListener(IPAddress.Loopback, 0);
+    m_silent = new TcpListener(IPAddress.Loopback, new Uri(m_url).Port);
     m_silent.Start();
-    StartPlayer(((IPEndPoint)m_silent.LocalEndpoint).Port);
-    Run("call NorveZaManager.RequestUsersCheck", "wait 2.5");
+    Run("call NorveZaManager.RequestRankingsRecord 42", "wait 2.5");
     Assert.DoesNotContain("[callback]", Output());
     Run("wait 0.6");
     Assert.Matches(@"\[callback\] False, Timeout : 3 sec\.", Output());

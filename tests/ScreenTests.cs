@@ -96,12 +96,12 @@ public class ScreenTests : GameTest {
     Run("wait 1.2");
     var bgm = Field<AudioSource>("m_bgmSrc");
     Assert.Equal("OutGame", bgm.clip.name);
-    Assert.InRange(bgm.volume, 0.5f, 0.9f);
+    Assert.InRange(bgm.volume, 0.2f, 0.45f);
     Run("wait 0.5");
     Assert.Equal(1f, bgm.volume);
     Run("call SoundManager.StopBgm", "wait 0.25");
     Assert.True(bgm.isPlaying);
-    Assert.InRange(bgm.volume, 0.1f, 0.4f);
+    Assert.InRange(bgm.volume, 0.4f, 0.6f);
     Run("wait 0.3");
     Assert.False(bgm.isPlaying);
 
@@ -156,10 +156,8 @@ public class ScreenTests : GameTest {
 
     Start(1080, 2400);
     ToGame();
-    var character = Find("Character").transform;
-    Assert.Equal(0.8f, character.localScale.x, 3);
-    Assert.Equal(0.8f, character.localScale.y, 3);
-    Assert.Equal(-1.6f, character.localPosition.y, 3);
+    Assert.Contains("Character: scale 0.80", Show());
+    Assert.Equal(-1.6f, Find("Character").transform.localPosition.y, 3);
   }
 
   [Fact]

@@ -60,8 +60,8 @@ namespace NorveZa {
         isSaveRequired = true;
       }
 
-      // A uuid of 0 passes this check; only negative ids are skipped.
-      if (param.data.uuid >= 0 && ParamManager.instance.SetUserId(param.data.uuid, false)) {
+      // A reply without a user id (0) keeps the stored id.
+      if (param.data.uuid > 0 && ParamManager.instance.SetUserId(param.data.uuid, false)) {
         isSaveRequired = true;
       }
 

@@ -138,6 +138,7 @@ namespace ConsolePlayer {
       Console.WriteLine("scenes: " + string.Join(", ", Engine.loadedScenes));
       foreach (var go in Engine.objects.Where(Engine.IsActive)) {
         var parts = new List<string>();
+        if (go.transform.localScale.x != 1f) parts.Add($"scale {go.transform.localScale.x:0.00}");
         foreach (var c in Engine.Components(go)) {
           switch (c) {
             case Text text:

@@ -17,7 +17,9 @@ namespace UnityEngine {
   /// <summary>Kept in memory; Save writes them to a file that the next start reads back.</summary>
   public static class PlayerPrefs {
     static Dictionary<string, string> s_values;
-    static string s_path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.identifier, "playerprefs.json");
+    static string s_path = Path.Combine(
+      Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify),
+      Application.identifier, "playerprefs.json");
 
     /// <summary>The file; setting it reads the prefs anew from there.</summary>
     public static string path {
