@@ -42,8 +42,8 @@ public class BentohContainer : MonoBehaviour
         this.m_rightTop = camera.ViewportToWorldPoint(Vector2.one);
 
         // 左右のスタート位置と移動位置を決める
-        m_bentoh.inAnchoredPosition = new Vector3(-this.m_myRectTransform.rect.width, BentohOffsetY, 0);
-        m_bentoh.outAnchoredPosition = new Vector3(this.m_myRectTransform.rect.width, BentohOffsetY, 0f);
+        m_bentoh.inAnchoredPosition = new Vector3(this.m_myRectTransform.rect.width, BentohOffsetY, 0);
+        m_bentoh.outAnchoredPosition = new Vector3(-this.m_myRectTransform.rect.width, BentohOffsetY, 0f);
         m_bentoh.standbyAnchoredPosition = new Vector3(0f, BentohOffsetY, 0);
     }
 

@@ -356,6 +356,7 @@ public class ResultController : MonoBehaviour
 		string filePath		= AppDefine.ShareFilePath + "/" + spriteName + ".png";
 
 		Handheld.SetActivityIndicatorStyle( AndroidActivityIndicatorStyle.Large);
+		Handheld.StartActivityIndicator();
 		using ( UnityWebRequest request = UnityWebRequest.Get( filePath))
 		{
 			yield return request.SendWebRequest();

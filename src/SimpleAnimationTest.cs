@@ -126,6 +126,10 @@ public class SimpleAnimationTest : MonoBehaviour
     {
         // The clip name doubles as the state name, so a clip whose name is already a state is
         // switched to but never added.
+        if (_animationClip == null)
+        {
+            return;
+        }
         var stateName = _animationClip.name;
         if (_simpleAnimation.GetState(stateName) == null)
         {

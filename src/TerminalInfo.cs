@@ -11,13 +11,15 @@ public class TerminalInfo : MonoBehaviour
     public static string GetID()
     {
         //コンテキストを作成
-        var currentActivityObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer")
-         .GetStatic<AndroidJavaObject>("currentActivity");
+        using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (var currentActivityObject = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         // Settings.Secure.getString needs the content resolver, not the activity itself.
-        var context = currentActivityObject.Call<AndroidJavaObject>("getContentResolver");
-        
+        using (var context = currentActivityObject.Call<AndroidJavaObject>("getContentResolver"))
         //デバイスIDの取得
-        return new AndroidJavaClass("android.provider.Settings$Secure").CallStatic<string>("getString", context, "android_id");
+        using (var secure = new AndroidJavaClass("android.provider.Settings$Secure"))
+        {
+            return secure.CallStatic<string>("getString", context, "android_id");
+        }
     }
 
     /// <summary>

@@ -59,7 +59,7 @@ namespace UnityEngine {
   }
 
   /// <summary>A Java object on the stand-in device.</summary>
-  public class AndroidJavaObject {
+  public class AndroidJavaObject : IDisposable {
     protected readonly string m_name;
 
     public AndroidJavaObject(string name) {
@@ -67,6 +67,9 @@ namespace UnityEngine {
     }
 
     public T Call<T>(string methodName, params object[] args) => (T)Device(m_name + "." + methodName, args);
+
+    // Nothing is held on the stand-in device.
+    public void Dispose() { }
 
     // The stand-in device answers what TerminalInfo asks for.
     protected static object Device(string member, object[] args) {

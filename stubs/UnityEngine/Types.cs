@@ -159,6 +159,7 @@ namespace UnityEngine {
   /// <summary>The device's busy indicator; nothing is shown here.</summary>
   public static class Handheld {
     public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
+    public static void StartActivityIndicator() { }
     public static void StopActivityIndicator() { }
   }
 
